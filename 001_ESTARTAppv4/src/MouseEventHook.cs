@@ -59,8 +59,8 @@ namespace E_START_App_v4
             {
                 r.left = f.DesktopLocation.X;
                 r.top = f.DesktopLocation.Y;
-                r.right = f.DesktopBounds.Right + r.left;
-                r.bottom = f.DesktopBounds.Bottom + r.top;
+                r.right = f.DesktopBounds.Right;
+                r.bottom = f.DesktopBounds.Bottom;
 
                 MouseEventHookObject.POINT p = new MouseEventHookObject.POINT();
                 p.x = x;
