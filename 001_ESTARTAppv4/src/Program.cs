@@ -21,7 +21,6 @@ namespace E_START_App_v4
             }
             WebViewForm main = WebViewFormManager.Open("main", Settings.GetValue<string>(Settings.Key.main_url),
                 Settings.GetValue<int>(Settings.Key.main_width), Settings.GetValue<int>(Settings.Key.main_height));
-            main.FormClosed += (sender, e) => Application.Exit();
             if (Settings.GetValue<bool>(Settings.Key.visible))
             {
                 main.Show();
