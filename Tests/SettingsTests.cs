@@ -43,13 +43,15 @@ namespace E_START_App_v4.Tests
         public void GetValueTakesRegistryThenDownloadedJsonThenDefault()
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "{\"main_width\": 640, \"main_height\": 120}");
+            File.WriteAllText(file, "{\"main_width\": 640, \"main_height\": 120, \"update_check_period\": 60.0}");
             registry.Set(Settings.Key.json_url, new Uri(file).AbsoluteUri);
             registry.Set(Settings.Key.main_height, 200);
             Settings.Initialize();
             Assert.Equal(200, Settings.GetValue<int>(Settings.Key.main_height));
             Assert.Equal(640, Settings.GetValue<int>(Settings.Key.main_width));
             Assert.Equal("0.0.0.0", Settings.GetValue<string>(Settings.Key.installer_version));
+            // A number that the deserializer does not hand back as int is still read as int.
+            Assert.Equal(60, Settings.GetValue<int>(Settings.Key.update_check_period));
 
             // A document whose top level is no object leaves only registry values and defaults.
             File.WriteAllText(file, "[]");

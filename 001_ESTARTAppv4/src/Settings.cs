@@ -60,8 +60,8 @@ namespace E_START_App_v4
         }
 
         /// <summary>
-        /// T must match the stored type exactly, because unboxing a boxed value to another type
-        /// throws InvalidCastException.
+        /// For a registry value T must match the stored type exactly, because unboxing a boxed value
+        /// to another type throws InvalidCastException.
         /// </summary>
         public static T GetValue<T>(Settings.Key key)
         {
@@ -86,9 +86,8 @@ namespace E_START_App_v4
             // Try to get value from json
             else if (json != null && json.ContainsKey(key.ToString()))
             { 
-                // JSON numbers come back as the deserializer's own number types, which may not
-                // unbox to int.
-                return (T)json[key.ToString()];
+                // JSON numbers come back as the deserializer's own number types, so convert to T.
+                return (T)System.Convert.ChangeType(json[key.ToString()], typeof(T));
             }
             // Return default value
             else
