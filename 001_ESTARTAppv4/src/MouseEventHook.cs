@@ -315,23 +315,23 @@ namespace E_START_App_v4
                         case WM_LBUTTONDOWN:
                             // The handlers' return values are not used; every message is still
                             // passed to the next hook below.
-                            bool lbd = (bool)LButtonDown?.Invoke(x, y);
+                            LButtonDown?.Invoke(x, y);
                             break;
                         //マウスの左ボタンから離されたとき
                         case WM_LBUTTONUP:
-                            bool lbu = (bool)LButtonUp?.Invoke(x, y);
+                            LButtonUp?.Invoke(x, y);
                             break;
                         //マウスが移動したとき
                         case WM_MOUSEMOVE:
-                            bool mm = (bool)MouseMove?.Invoke(x, y);
+                            MouseMove?.Invoke(x, y);
                             break;
                         //マウスの右ボタンが押されたとき
                         case WM_RBUTTONDOWN:
-                            bool rbd = (bool)RButtonDown?.Invoke(x, y);
+                            RButtonDown?.Invoke(x, y);
                             break;
                         //マウスの右ボタンが離されたとき
                         case WM_RBUTTONUP:
-                            bool rbu = (bool)RButtonUp?.Invoke(x, y);
+                            RButtonUp?.Invoke(x, y);
                             break;
                     }
                 }
