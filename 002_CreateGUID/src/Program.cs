@@ -8,8 +8,7 @@ namespace CreateGUID
         {
             for (var i=0;i<100;i++)
             {
-                Guid newid;
-                newid = Guid.NewGuid();
+                Guid newid = Guid.NewGuid();
                 // ToString gives the hyphenated 36-character form; ToUpper then capitalizes its
                 // hex letters.
                 Console.WriteLine(newid.ToString().ToUpper());
